@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 using Zenbenex.Framework.Verifications;
 using Zenbenex.OpenSources.DbC.TestDriven;
@@ -36,7 +37,7 @@ public class TestCaseTests
     public void no_constrained_callee_is_approved()
     {
         // the walk steps over test002's branches and try/finally
-        var meth = typeof(TestCase).GetMethod("test002");
+        MethodInfo meth = typeof(TestCase).GetMethod("test002");
         Assert.Empty(Contract.GetConstraints(meth));
         Assert.True(Contract.Approval(meth));
     }
